@@ -329,9 +329,9 @@ namespace Valsatia.Forms
 				)
 				{
 					m_SelectedSlot--;
-					if (m_SelectedSlot<0)
+					if (m_SelectedSlot<1)
 					{
-						m_SelectedSlot=0;
+						m_SelectedSlot=1;
 						break;
 					}
 				}
@@ -1163,7 +1163,7 @@ namespace Valsatia.Forms
 				}
 
 				if (DayDoubleClicked != null)
-					DayDoubleClicked(m_Slots[absSlot-1], month, year, weekDayNo);
+					DayDoubleClicked(day, month, year, weekDayNo);
 
 			}
 			
@@ -1257,7 +1257,7 @@ namespace Valsatia.Forms
 
 				if (DayClicked != null)
 				{
-					DayClicked(m_Slots[absSlot-1], month, year, weekDayNo);
+					DayClicked(day, month, year, weekDayNo);
 					if (m_CancelEventAction)
 						return;
 				}
