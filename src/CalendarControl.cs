@@ -321,6 +321,7 @@ namespace Valsatia.Forms
 
 				// Then steps back past days beyond the maximum, disabled weekdays and trailing
 				// next-month slots. This also undoes a forward walk that ran into the next month.
+				// When it runs out of slots, the selection rests on the month's first day.
 				while ( (
 					Utilities.IsGreaterThanDate(m_Year,m_Month,m_Slots[m_SelectedSlot-1], m_MaxDate) ||
 					!m_DayEnabled[((m_SelectedSlot + m_FirstDayOfWeek - 1) % 7)]
@@ -332,6 +333,8 @@ namespace Valsatia.Forms
 					if (m_SelectedSlot<1)
 					{
 						m_SelectedSlot=1;
+						while (m_Slots[m_SelectedSlot-1] < 0)
+							m_SelectedSlot++;
 						break;
 					}
 				}
@@ -674,7 +677,10 @@ namespace Valsatia.Forms
 				// Out-of-month days are still classified above but drawn only when DrawOutOfBounds
 				// is on.
 				if (!m_DrawOutOfBoundsDays)
+				{
+					brush4.Dispose();
 					return;
+				}
 			}
 			else
 			{
@@ -825,6 +831,7 @@ namespace Valsatia.Forms
 			int height = m_UseFrame ? 144 : 141;
 			if (Width  > width ) pevent.Graphics.FillRectangle(b, width + 1  , 0,           Width  - (width + 1 ), Height + 1             );
 			if (Height > height) pevent.Graphics.FillRectangle(b, 0          , height + 1 , Width  + 1         , Height - (height + 1));
+			b.Dispose();
 		}
 		#endregion
 

@@ -150,6 +150,7 @@ public class CalendarTests : CalendarTest
 		Calendar.MaxDate = new DateTime(2026, 10, 5);
 		Calendar.ClickAt(RightArrow);
 		Assert.Empty(Calendar.Log);
+		Assert.Equal(new DateTime(2026, 12, 1), Calendar.SelectedDate);
 	}
 
 	[Fact]
