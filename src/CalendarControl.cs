@@ -140,8 +140,8 @@ namespace Valsatia.Forms
 			m_MarkedDays  = new DateDictionary();
 			m_SpecialDays = new DateDictionary();
 			// Any change to either dictionary repaints the whole control.
-			m_MarkedDays.Changed  += new EventHandler(DateDictionay_Changed);
-			m_SpecialDays.Changed += new EventHandler(DateDictionay_Changed);
+			m_MarkedDays.Changed  += new EventHandler(DateDictionary_Changed);
+			m_SpecialDays.Changed += new EventHandler(DateDictionary_Changed);
 			
 			DateTimeFormatInfo culture = CultureInfo.CurrentCulture.DateTimeFormat;
 			for(int i=0; i < 12; i++)
@@ -345,51 +345,51 @@ namespace Valsatia.Forms
 		#region DrawMonthArrows
 		private void DrawMonthArrows(Graphics g)
 		{
-			Pen p;
-			Pen ha; //half arrow pen
+			Pen leftPen;
+			Pen rightPen;
 
 			if (m_LeftArrowDisabled)
-				p = new Pen(Color.FromKnownColor(KnownColor.GrayText));
+				leftPen = new Pen(Color.FromKnownColor(KnownColor.GrayText));
 			else 
-				p = new Pen(Color.Black);
+				leftPen = new Pen(Color.Black);
 			
-			g.DrawLine(p, 7, 4, 8, 4);
-			g.DrawLine(p, 5, 5, 8, 5);
-			g.DrawLine(p, 4, 6, 8, 6);
-			g.DrawLine(p, 2, 7, 8, 7);
-			g.DrawLine(p, 4, 8, 8, 8);
-			g.DrawLine(p, 5, 9, 8, 9);
-			g.DrawLine(p, 7, 10, 8, 10);
+			g.DrawLine(leftPen, 7, 4, 8, 4);
+			g.DrawLine(leftPen, 5, 5, 8, 5);
+			g.DrawLine(leftPen, 4, 6, 8, 6);
+			g.DrawLine(leftPen, 2, 7, 8, 7);
+			g.DrawLine(leftPen, 4, 8, 8, 8);
+			g.DrawLine(leftPen, 5, 9, 8, 9);
+			g.DrawLine(leftPen, 7, 10, 8, 10);
 			
-			Brush b;
+			Brush leftBrush;
 			if (m_LeftArrowDisabled)
-				b = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+				leftBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 			else 
-				b = new SolidBrush(Color.FromArgb(99, 99, 99));
-			g.FillRectangle(b, 3, 6, 1, 1);
-			g.FillRectangle(b, 3, 8, 1, 1);
+				leftBrush = new SolidBrush(Color.FromArgb(99, 99, 99));
+			g.FillRectangle(leftBrush, 3, 6, 1, 1);
+			g.FillRectangle(leftBrush, 3, 8, 1, 1);
 
 			if (m_RightArrowDisabled)
-				ha = new Pen(Color.FromKnownColor(KnownColor.GrayText));
+				rightPen = new Pen(Color.FromKnownColor(KnownColor.GrayText));
 			else 
-				ha = new Pen(Color.Black);
+				rightPen = new Pen(Color.Black);
 	
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 4, m_ClientAreaWidth - 7, 4);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 5, m_ClientAreaWidth - 5, 5);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 6, m_ClientAreaWidth - 4, 6);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 7, m_ClientAreaWidth - 2, 7);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 8, m_ClientAreaWidth - 4, 8);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 9, m_ClientAreaWidth - 5, 9);
-			g.DrawLine(ha, m_ClientAreaWidth - 8, 10, m_ClientAreaWidth - 7, 10);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 4, m_ClientAreaWidth - 7, 4);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 5, m_ClientAreaWidth - 5, 5);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 6, m_ClientAreaWidth - 4, 6);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 7, m_ClientAreaWidth - 2, 7);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 8, m_ClientAreaWidth - 4, 8);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 9, m_ClientAreaWidth - 5, 9);
+			g.DrawLine(rightPen, m_ClientAreaWidth - 8, 10, m_ClientAreaWidth - 7, 10);
 			
-			Brush hab;
+			Brush rightBrush;
 			if (m_RightArrowDisabled)
-				hab = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+				rightBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 			else 
-				hab = new SolidBrush(Color.FromArgb(99, 99, 99));
+				rightBrush = new SolidBrush(Color.FromArgb(99, 99, 99));
 			// These dots sit at m_ClientAreaWidth - 3 only while Draw keeps the width at 133.
-			g.FillRectangle(hab, 130, 6, 1, 1);
-			g.FillRectangle(hab, 130, 8, 1, 1);
+			g.FillRectangle(rightBrush, 130, 6, 1, 1);
+			g.FillRectangle(rightBrush, 130, 8, 1, 1);
 			
 			Brush ab = new SolidBrush(Color.FromArgb(133, 133, 133)); //Dark
 			g.FillRectangle(ab, 6, 4, 1, 1);
@@ -411,10 +411,10 @@ namespace Valsatia.Forms
 			g.FillRectangle(ab, m_ClientAreaWidth - 4, 5, 1, 1);
 			g.FillRectangle(ab, m_ClientAreaWidth - 4, 9, 1, 1);
 			ab.Dispose();
-			p.Dispose();
-			ha.Dispose();
-			b.Dispose();
-			hab.Dispose();
+			leftPen.Dispose();
+			rightPen.Dispose();
+			leftBrush.Dispose();
+			rightBrush.Dispose();
 		}
 		#endregion
 
@@ -423,43 +423,43 @@ namespace Valsatia.Forms
 		{
 			// These positions must stay inside the x range MouseDown tests for year-arrow clicks.
 			const int x = 92;
-			Pen p;
-			Pen ha;
-			Brush b;
-			Brush hab;
+			Pen upPen;
+			Pen downPen;
+			Brush upBrush;
+			Brush downBrush;
 			
 			if (m_UpArrowDisabled)
 			{
-				p = new Pen(Color.FromKnownColor(KnownColor.GrayText));
-				b = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+				upPen = new Pen(Color.FromKnownColor(KnownColor.GrayText));
+				upBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 			}
 			else 
 			{
-				p = new Pen(Color.Black);
-				b = new SolidBrush(Color.Black);
+				upPen = new Pen(Color.Black);
+				upBrush = new SolidBrush(Color.Black);
 			}
 
-			g.FillRectangle(b, 5 + x, 3, 1, 1);
-			g.DrawLine(p, 4 + x, 4, 6 + x, 4);
-			g.DrawLine(p, 4 + x, 5, 6 + x, 5);
-			g.DrawLine(p, 3 + x, 6, 7 + x, 6);
+			g.FillRectangle(upBrush, 5 + x, 3, 1, 1);
+			g.DrawLine(upPen, 4 + x, 4, 6 + x, 4);
+			g.DrawLine(upPen, 4 + x, 5, 6 + x, 5);
+			g.DrawLine(upPen, 3 + x, 6, 7 + x, 6);
 			
 
 			if (m_DownArrowDisabled)
 			{
-				ha = new Pen(Color.FromKnownColor(KnownColor.GrayText));
-				hab = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+				downPen = new Pen(Color.FromKnownColor(KnownColor.GrayText));
+				downBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 			}
 			else 
 			{
-				ha = new Pen(Color.Black);
-				hab = new SolidBrush(Color.Black);
+				downPen = new Pen(Color.Black);
+				downBrush = new SolidBrush(Color.Black);
 			}
 
-			g.DrawLine(ha, 3 + x, 9, 7 + x, 9);
-			g.DrawLine(ha, 4 + x, 10, 6 + x, 10);
-			g.DrawLine(ha, 4 + x, 11, 6 + x, 11);
-			g.FillRectangle(hab, 5 + x, 12, 1, 1);
+			g.DrawLine(downPen, 3 + x, 9, 7 + x, 9);
+			g.DrawLine(downPen, 4 + x, 10, 6 + x, 10);
+			g.DrawLine(downPen, 4 + x, 11, 6 + x, 11);
+			g.FillRectangle(downBrush, 5 + x, 12, 1, 1);
 			
 			Brush ab;
 			ab = new SolidBrush(Color.FromArgb(128, 128, 128));
@@ -472,10 +472,10 @@ namespace Valsatia.Forms
 			g.FillRectangle(ab, 3 + x, 10, 1, 1);
 			g.FillRectangle(ab, 7 + x, 10, 1, 1);
 
-			p.Dispose();
-			ha.Dispose();
-			b.Dispose();
-			hab.Dispose();
+			upPen.Dispose();
+			downPen.Dispose();
+			upBrush.Dispose();
+			downBrush.Dispose();
 			ab.Dispose();
 		}
 		#endregion
@@ -497,16 +497,16 @@ namespace Valsatia.Forms
 			g.Clear(c);
 
 			Pen p = new Pen(c);
-			Brush b2 = new SolidBrush(Color.FromKnownColor(KnownColor.Control));
-			Brush b3 = new SolidBrush(c);
+			Brush titleBandBrush = new SolidBrush(Color.FromKnownColor(KnownColor.Control));
+			Brush dayNameBandBrush = new SolidBrush(c);
 			if (m_UseFrame)
 			{
 				g.DrawLine(p, 0, 0, 134, 0);
 				g.DrawLine(p, 0, 0, 0, 16);
 				g.DrawLine(p, 134, 0, 134, 16);
 
-				g.FillRectangle(b2, 1, 1, m_ClientAreaWidth, 16);
-				g.FillRectangle(b3, 3, 18, m_ClientAreaWidth, 14);
+				g.FillRectangle(titleBandBrush, 1, 1, m_ClientAreaWidth, 16);
+				g.FillRectangle(dayNameBandBrush, 3, 18, m_ClientAreaWidth, 14);
 			}
 			else
 			{
@@ -514,17 +514,17 @@ namespace Valsatia.Forms
 				g.DrawLine(p, 0, 0, 0, 16);
 				g.DrawLine(p, m_ClientAreaWidth - 1, 0, m_ClientAreaWidth - 1, 16);
 
-				g.FillRectangle(b2, 1, 1, m_ClientAreaWidth - 2, 16);
-				g.FillRectangle(b3, 0, ITEM_WIDTH, m_ClientAreaWidth, 14);
+				g.FillRectangle(titleBandBrush, 1, 1, m_ClientAreaWidth - 2, 16);
+				g.FillRectangle(dayNameBandBrush, 0, ITEM_WIDTH, m_ClientAreaWidth, 14);
 			}
 			
 			DrawMonthArrows(g);
 
-			Pen p1 = new Pen(Color.Black);
-			g.DrawLine(p1, 2, 30, 131, 30);
+			Pen linePen = new Pen(Color.Black);
+			g.DrawLine(linePen, 2, 30, 131, 30);
 
-			Brush b4 = new SolidBrush(Color.Black);
-			Brush b5 = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+			Brush titleBrush = new SolidBrush(Color.Black);
+			Brush dayNameBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 
 			string s = m_MonthNames[m_Month-1] + " " + m_Year.ToString();
 
@@ -536,7 +536,7 @@ namespace Valsatia.Forms
 			sizef       = g.MeasureString(s, Font);
 			m_MonthNameAndYearWidth = (int)sizef.Width;
 			// Centres the title: (133 + 1) / 2 = 67, minus half the measured width.
-			g.DrawString(s, Font, b4, (m_ClientAreaWidth + 1) / 2 - sizef.Width / 2, 3);
+			g.DrawString(s, Font, titleBrush, (m_ClientAreaWidth + 1) / 2 - sizef.Width / 2, 3);
 
 			if (m_DrawYearArrows)
 				DrawYearArrows(g, 0, 0);
@@ -553,20 +553,20 @@ namespace Valsatia.Forms
 				rf = new RectangleF((i - 1) * ITEM_WIDTH + 7, 18, 17, 15);
 				format.Alignment = StringAlignment.Center;
 				
-				g.DrawString(s, Font, b5, rf, format);
+				g.DrawString(s, Font, dayNameBrush, rf, format);
 			}
 
 			format.Dispose();
 
-			b4.Dispose();
-			b5.Dispose();
+			titleBrush.Dispose();
+			dayNameBrush.Dispose();
 
 			parent.DrawImage(b, (float)m_XOffset + 1, (float)m_YOffset + 1, new System.Drawing.Rectangle(0, 0, m_ClientAreaWidth, HEADER_HEIGHT), GraphicsUnit.Pixel);
 
-			b2.Dispose();
-			b3.Dispose();
+			titleBandBrush.Dispose();
+			dayNameBandBrush.Dispose();
 			p.Dispose();
-			p1.Dispose();
+			linePen.Dispose();
 			b.Dispose();
 			g.Dispose();
 		}
@@ -584,11 +584,11 @@ namespace Valsatia.Forms
 			// Keys encode a date as year * 10000 + month * 100 + day. Example: month 3, day 5 of
 			// year Y is Y * 10000 + 305, and the year-0 key 305 matches that day in every year.
 			// Entries are found only if stored with this encoding.
-			int whitedout    = year * 10000 + month * 100 + day;
+			int dateKey      = year * 10000 + month * 100 + day;
 			int yearlyRepeat = 0 * 10000 + month * 100 + day;
 			return
 				(
-				m_SpecialDays.m_Hashtable.ContainsKey(whitedout) ||
+				m_SpecialDays.m_Hashtable.ContainsKey(dateKey) ||
 				m_SpecialDays.m_Hashtable.ContainsKey(yearlyRepeat) ||
 				(
 				m_DaySpecial[weekDayNo] &&
@@ -605,10 +605,10 @@ namespace Valsatia.Forms
 		/// </summary>
 		private bool IsMarkedDay(int year, int month, int day)
 		{
-			int whitedout    = year * 10000 + month * 100 + day;
+			int dateKey      = year * 10000 + month * 100 + day;
 			int yearlyRepeat = 0 * 10000 + month * 100 + day;
 			return
-				m_MarkedDays.m_Hashtable.ContainsKey(whitedout) ||
+				m_MarkedDays.m_Hashtable.ContainsKey(dateKey) ||
 				m_MarkedDays.m_Hashtable.ContainsKey(yearlyRepeat);
 		}
 		#endregion
@@ -636,15 +636,15 @@ namespace Valsatia.Forms
 					rf.Top - 1,
 					rf.Width + 1,
 					rf.Height);
-				Brush brush3 = new System.Drawing.SolidBrush(Color.RoyalBlue);
-				g.FillEllipse(brush3, selectRect);
-				brush3.Dispose();
+				Brush selectionBrush = new System.Drawing.SolidBrush(Color.RoyalBlue);
+				g.FillEllipse(selectionBrush, selectRect);
+				selectionBrush.Dispose();
 				fontColor = Color.White;
 			}
 			else
 				fontColor = Color.Black;
 
-			Brush brush4;
+			Brush textBrush;
 
 			if (day < 0)
 			{
@@ -670,15 +670,15 @@ namespace Valsatia.Forms
 				}
 
 				if (IsSpecialDay(weekDayNo, year, realMonth, day))
-					brush4 = new SolidBrush(Color.FromArgb(200, 114, 114));
+					textBrush = new SolidBrush(Color.FromArgb(200, 114, 114));
 				else
-					brush4 = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+					textBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 
 				// Out-of-month days are still classified above but drawn only when DrawOutOfBounds
 				// is on.
 				if (!m_DrawOutOfBoundsDays)
 				{
-					brush4.Dispose();
+					textBrush.Dispose();
 					return;
 				}
 			}
@@ -691,16 +691,16 @@ namespace Valsatia.Forms
 					!m_DayEnabled[weekDayNo])
 				{
 					if (IsSpecialDay(weekDayNo, year, realMonth, day))
-						brush4 = new SolidBrush(Color.FromArgb(200, 114, 114));
+						textBrush = new SolidBrush(Color.FromArgb(200, 114, 114));
 					else
-						brush4 = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
+						textBrush = new SolidBrush(Color.FromKnownColor(KnownColor.GrayText));
 				}
 				else
 				{
 					if (IsSpecialDay(weekDayNo, year, realMonth, day))
-						brush4 = new SolidBrush(Color.Red);
+						textBrush = new SolidBrush(Color.Red);
 					else
-						brush4 = new SolidBrush(fontColor);
+						textBrush = new SolidBrush(fontColor);
 				}
 			}
 
@@ -719,7 +719,7 @@ namespace Valsatia.Forms
 			string str = day.ToString();
 			StringFormat format = new StringFormat();
 			format.Alignment = StringAlignment.Center;
-			g.DrawString(str, font, brush4, rf, format);
+			g.DrawString(str, font, textBrush, rf, format);
 
 			format.Dispose();
 			font.Dispose();
@@ -736,7 +736,7 @@ namespace Valsatia.Forms
 				}
 			}
 
-			brush4.Dispose();
+			textBrush.Dispose();
 
 		}
 		#endregion
@@ -844,12 +844,12 @@ namespace Valsatia.Forms
 			// Drawn only on full repaints; partial ones keep the frame pixels already on screen.
 			if (m_UseFrame && m_InvalidateHint == 0)
 			{
-				Pen p1 = new Pen(System.Drawing.Color.FromKnownColor(KnownColor.ControlLight));
-				g.DrawRectangle(p1, 1, 1, 135, 143);
-				Pen p2 = new Pen(System.Drawing.Color.FromKnownColor(KnownColor.ControlDark));
-				g.DrawRectangle(p2, 0, 0, 135, 143);
-				p1.Dispose();
-				p2.Dispose();
+				Pen lightPen = new Pen(System.Drawing.Color.FromKnownColor(KnownColor.ControlLight));
+				g.DrawRectangle(lightPen, 1, 1, 135, 143);
+				Pen darkPen = new Pen(System.Drawing.Color.FromKnownColor(KnownColor.ControlDark));
+				g.DrawRectangle(darkPen, 0, 0, 135, 143);
+				lightPen.Dispose();
+				darkPen.Dispose();
 
 				Brush b = new System.Drawing.SolidBrush(System.Drawing.Color.FromKnownColor(KnownColor.Control));
 				g.FillRectangle(b, 2, 142, 132, 1);
@@ -1645,7 +1645,7 @@ namespace Valsatia.Forms
 
 		}
 
-		private void DateDictionay_Changed(object sender, EventArgs e)
+		private void DateDictionary_Changed(object sender, EventArgs e)
 		{
 			Invalidate();
 		}
