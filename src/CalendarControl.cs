@@ -40,7 +40,7 @@ namespace Valsatia.Forms
 		/// A 1-based slot number, so it indexes m_Slots as m_SelectedSlot - 1.
 		/// </summary>
 		private int m_SelectedSlot;
-		private int m_MarkedDaysStyle;
+		private MarkedDaysStyle m_MarkedDaysStyle;
 		private int m_SpecialDaysStyle;
 		private string[] m_MonthNames = new string[12];
 		private string[] m_DayNames = new string[7];
@@ -107,7 +107,7 @@ namespace Valsatia.Forms
 			m_YOffset = 0;
 
 			m_FirstDayOfWeek = 0;
-			m_MarkedDaysStyle = 0;
+			m_MarkedDaysStyle = MarkedDaysStyle.RedUnderMark;
 			m_SpecialDaysStyle = 0;
 			m_UseFrame = true;
 			m_UseBackColor = false;
@@ -550,7 +550,7 @@ namespace Valsatia.Forms
 				s = m_DayNames[(i + m_FirstDayOfWeek - 1) % 7];
 			
 				RectangleF rf;
-				rf = new RectangleF((i - 1) * ITEM_WIDTH + 7, 18, 17, 15);
+				rf = new RectangleF((i - 1) * ITEM_WIDTH + 7, 18, ITEM_WIDTH, m_ItemHeight);
 				format.Alignment = StringAlignment.Center;
 				
 				g.DrawString(s, Font, dayNameBrush, rf, format);
@@ -706,8 +706,8 @@ namespace Valsatia.Forms
 
 			bool isMarkedDay = IsMarkedDay(year, realMonth, day);
 			System.Drawing.Font font;
-			// Style 0 underlines marked days in red; any other style draws them bold instead.
-			if (isMarkedDay && m_MarkedDaysStyle != 0)
+			// RedUnderMark underlines marked days in red; any other style draws them bold instead.
+			if (isMarkedDay && m_MarkedDaysStyle != MarkedDaysStyle.RedUnderMark)
 			{
 				font = new System.Drawing.Font(Font, FontStyle.Bold);
 			}
@@ -716,17 +716,16 @@ namespace Valsatia.Forms
 				font = new System.Drawing.Font(Font, FontStyle.Regular);
 			}
 
-			string str = day.ToString();
 			StringFormat format = new StringFormat();
 			format.Alignment = StringAlignment.Center;
-			g.DrawString(str, font, textBrush, rf, format);
+			g.DrawString(day.ToString(), font, textBrush, rf, format);
 
 			format.Dispose();
 			font.Dispose();
 			
 			if (isMarkedDay)
 			{
-				if (m_MarkedDaysStyle == 0)
+				if (m_MarkedDaysStyle == MarkedDaysStyle.RedUnderMark)
 				{
 					Pen p = new Pen(Color.Red);
 					g.DrawLine(p, (itemX - 1) * ITEM_WIDTH + 8 + offsetX + 1, stripeY+14, (itemX - 1) * ITEM_WIDTH + 6 + offsetX + ITEM_WIDTH - 1, stripeY + 14);
@@ -1413,10 +1412,10 @@ namespace Valsatia.Forms
 		[Category("Appearance")]
 		public MarkedDaysStyle MarkStyle
 		{
-			get {return (MarkedDaysStyle)m_MarkedDaysStyle;}
+			get {return m_MarkedDaysStyle;}
 			set
 			{
-				m_MarkedDaysStyle = (int)value;
+				m_MarkedDaysStyle = value;
 				Invalidate();
 			}
 		}
